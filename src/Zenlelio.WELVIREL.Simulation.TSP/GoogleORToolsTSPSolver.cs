@@ -192,7 +192,7 @@ namespace Zenlelio.WELVIREL.Simulation.TSP
             catch (System.OperationCanceledException) { }
 
             Route res = null;
-            if ((int)RoutingModelStatus.ROUTING_SUCCESS == routingModel.GetStatus())
+            if ((int)RoutingModelStatus.ROUTING_SUCCESS == (int)routingModel.GetStatus())
             {
                 if (solution != null)
                 {

@@ -1,0 +1,11 @@
+using System;
+
+namespace Zenlelio.WELVIREL.Simulation.TSP.Exceptions
+{
+    public class CyclicalDependencyException : Exception
+    {
+        public CyclicalDependencyException(string message) : base(message)
+        {
+        }
+    }
+}
