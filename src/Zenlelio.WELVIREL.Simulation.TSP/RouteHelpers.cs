@@ -35,6 +35,10 @@ namespace Zenlelio.WELVIREL.Simulation.TSP
             {
                 throw new ArgumentNullException("precedenceMetric");
             }
+            if (precedenceMetric.HasCyclicalDependencies())
+            {
+                throw new CyclicalDependencyException("Cyclical Dependency detected");
+            }
             if (unorderedRoute.StationNumber != precedenceMetric.StationNumber)
             {
                 throw new ArgumentException("unorderedroute and precedenceMetric must have the same StationNumber");

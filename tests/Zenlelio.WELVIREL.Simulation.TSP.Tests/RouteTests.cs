@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Xunit;
 using Zenlelio.WELVIREL.Simulation.TSP.Exceptions;
 using Zenlelio.WELVIREL.Simulation.TSP.Metrics;
@@ -31,8 +32,8 @@ namespace Zenlelio.WELVIREL.Simulation.TSP.Tests
             Assert.True(RouteHelpers.IsRouteFittingPrecedence(RouteHelpers.CreateInitialRoute(precedenceMatrix), precedenceMatrix));
         }
 
-        [Fact]
-        public void IsRouteFittingPrecedenceThrowsOnIndirectCycle()
+        [Fact(Timeout = 10000)]
+        public async Task RouteHelpersThrowOnIndirectCycle()
         {
             var precedenceMatrix = new PrecedenceMatrix(3);
             precedenceMatrix.SetRankedBefore(0, 1);
@@ -40,6 +41,7 @@ namespace Zenlelio.WELVIREL.Simulation.TSP.Tests
             precedenceMatrix.SetRankedBefore(2, 0);
 
             Assert.Throws<CyclicalDependencyException>(() => RouteHelpers.IsRouteFittingPrecedence(new Route(new[] { 0, 1, 2 }), precedenceMatrix));
+            await Assert.ThrowsAsync<CyclicalDependencyException>(() => Task.Run(() => RouteHelpers.CreateInitialRoute(precedenceMatrix)));
         }
 
         [Fact]
