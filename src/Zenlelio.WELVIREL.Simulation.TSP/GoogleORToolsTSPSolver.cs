@@ -130,7 +130,7 @@ namespace Zenlelio.WELVIREL.Simulation.TSP
 
             routingModel.CloseModelWithParameters(options);
 
-            var routeArray = new long[1][];
+            var routeArray = new long[VEHICLE_NUMBER][];
             routeArray[0] = new long[initialRoute.Length];
             for (int i = 0; i < initialRoute.Length; i++)
             {
