@@ -2,6 +2,7 @@ using Google.OrTools.ConstraintSolver;
 using Google.Protobuf.WellKnownTypes;
 
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 
@@ -189,7 +190,7 @@ namespace Zenlelio.WELVIREL.Simulation.TSP
             {
                 solution = routingModel.SolveFromAssignmentWithParameters(initialAssignment, options);
             }
-            catch (System.OperationCanceledException) { }
+            catch (OperationCanceledException) { }
 
             Route res = null;
             if ((int)RoutingModelStatus.ROUTING_SUCCESS == (int)routingModel.GetStatus())
@@ -214,11 +215,11 @@ namespace Zenlelio.WELVIREL.Simulation.TSP
 
         private static int[][] GetRoutesArray(Assignment assignment, RoutingModel routingModel, RoutingIndexManager manager, int vehicleNumber, RouteType routeType)
         {
-            System.Collections.Generic.List<int[]> routesList = new System.Collections.Generic.List<int[]>();
+            List<int[]> routesList = new List<int[]>();
 
             for (int vehicle = 0; vehicle < vehicleNumber; vehicle++)
             {
-                System.Collections.Generic.List<int> nodeList = new System.Collections.Generic.List<int>();
+                List<int> nodeList = new List<int>();
                 for (long i = routingModel.Start(vehicle); !routingModel.IsEnd(i); i = assignment.Value(routingModel.NextVar(i)))
                 {
                     int node = manager.IndexToNode(i);
@@ -237,11 +238,11 @@ namespace Zenlelio.WELVIREL.Simulation.TSP
         }
         private static int[][] GetRoutesArray(RoutingModel routingModel, RoutingIndexManager manager, int vehicleNumber, RouteType routeType)
         {
-            System.Collections.Generic.List<int[]> routesList = new System.Collections.Generic.List<int[]>();
+            List<int[]> routesList = new List<int[]>();
 
             for (int vehicle = 0; vehicle < vehicleNumber; vehicle++)
             {
-                System.Collections.Generic.List<int> nodeList = new System.Collections.Generic.List<int>();
+                List<int> nodeList = new List<int>();
                 for (long i = routingModel.Start(vehicle); !routingModel.IsEnd(i); i = routingModel.NextVar(i).Value())
                 {
                     int node = manager.IndexToNode(i);

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading;
 using Zenlelio.WELVIREL.Simulation.KinematicsLibCLR;
@@ -20,7 +21,7 @@ namespace Zenlelio.WELVIREL.Simulation.TSP
                 }
                 else
                 {
-                    throw new System.ArgumentOutOfRangeException("NumberOfIterations", NumberOfIterations, "Value has to be >= 1");
+                    throw new ArgumentOutOfRangeException("NumberOfIterations", NumberOfIterations, "Value has to be >= 1");
                 }
             }
         } 
@@ -57,7 +58,7 @@ namespace Zenlelio.WELVIREL.Simulation.TSP
                 tspMatrixSolver = new PathOptimization((uint)stationNumber, evaluator);
             }
             
-            List<System.Tuple<uint, uint>> constraintsList = new List<System.Tuple<uint, uint>>();
+            List<Tuple<uint, uint>> constraintsList = new List<Tuple<uint, uint>>();
 
             for (uint stationA = 0; stationA < stationNumber; stationA++)
             {
@@ -65,13 +66,13 @@ namespace Zenlelio.WELVIREL.Simulation.TSP
                 {
                     if (precedenceMetric.IsRankedBefore((int) stationA, (int) stationB))
                     {
-                        constraintsList.Add(new System.Tuple<uint, uint>(stationA, stationB));
+                        constraintsList.Add(new Tuple<uint, uint>(stationA, stationB));
                     }
                     else if (TypeOfRoute == RouteType.RoundTrip)
                     {
                         if (stationA == 0 && stationB != 0)
                         {
-                            constraintsList.Add(new System.Tuple<uint, uint>(stationA, stationB));
+                            constraintsList.Add(new Tuple<uint, uint>(stationA, stationB));
                         }
                     }
                 }
