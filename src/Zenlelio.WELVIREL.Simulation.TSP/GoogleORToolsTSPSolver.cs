@@ -59,9 +59,6 @@ namespace Zenlelio.WELVIREL.Simulation.TSP
         protected override Route Solve(CancellationToken cancellationToken)
         {
             // Declare Variables
-            RoutingModel routingModel = null;
-            GoogleORToolsCostEvaluator evaluator = null;
-            GoogleORToolsSearchMonitor searchMonitor = null;
             var costMetric = this.CostMetric;
             var precedenceMetric = this.PrecedenceMetric;
             var initialRoute = this.InitialRoute.ToInt32Array();
@@ -87,7 +84,7 @@ namespace Zenlelio.WELVIREL.Simulation.TSP
 
             int stationNumber = costMetric.StationNumber;
             var manager = new RoutingIndexManager(stationNumber, VEHICLE_NUMBER, 0);
-            routingModel = new RoutingModel(manager);
+            var routingModel = new RoutingModel(manager);
 
             // SettingParameters for solution
             RoutingSearchParameters options = operations_research_constraint_solver.DefaultRoutingSearchParameters();
@@ -102,7 +99,7 @@ namespace Zenlelio.WELVIREL.Simulation.TSP
             }
 
             // set up callback function
-            evaluator = new GoogleORToolsCostEvaluator(costMetric, manager);
+            var evaluator = new GoogleORToolsCostEvaluator(costMetric, manager);
             GC.KeepAlive(evaluator);
             var costEvaluationId = routingModel.RegisterTransitCallback(evaluator.Run);
             routingModel.SetArcCostEvaluatorOfAllVehicles(costEvaluationId);
@@ -144,7 +141,7 @@ namespace Zenlelio.WELVIREL.Simulation.TSP
                 throw new ArgumentException("The assignment is not satisfying all constraints! (e.g. initialRoute violating precedenceConstraints)");
             }
 
-            searchMonitor = new GoogleORToolsSearchMonitor(solver);
+            var searchMonitor = new GoogleORToolsSearchMonitor(solver);
             
             long bestCost = long.MaxValue;
             Route bestSolution = null;
