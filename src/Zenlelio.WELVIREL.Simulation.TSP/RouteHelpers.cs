@@ -153,10 +153,7 @@ namespace Zenlelio.WELVIREL.Simulation.TSP
             {
                 int a = random.Next(0, n);
                 int b = random.Next(0, n);
-                int tmp1 = route[a];
-                int tmp2 = route[b];
-                route[b] = tmp1;
-                route[a] = tmp2;
+                (route[a], route[b]) = (route[b], route[a]);
             }
         }
 
