@@ -52,11 +52,11 @@ namespace Zenlelio.WELVIREL.Simulation.TSP
             if (negativeIndicesExists)
             {
                 throw new ArgumentException("the indices in the array should not be negative and the array indices should begin with 0");
-            };
+            }
             if (twoOrMoreEqualIndices)
             {
                 throw new ArgumentException("the indices in the array sould change with each index");
-            };
+            }
             if (missingIndices)
             {
                 throw new ArgumentException("the indices in the array must not contain holes and the lowest number should be 1");
